@@ -300,11 +300,6 @@ public partial class Enemy : BattleEntity
 internal string name;
 internal LSprite Sprite;
 internal bool LockThis;
-/// <summary>
-/// This isDeath hides BattleEntity.isDeath, so Death sets only this field; BattleEntity.AddAction
-/// reads the base field.
-/// </summary>
-internal bool isDeath;
 internal WPFObjects.PictureWPF CirclePic;
 internal WPFObjects.PictureWPF ShadowPic;
 public static Enemy SelectedEnemy;
@@ -660,6 +655,7 @@ return false;
 }
 public sealed partial class levelGrid
 {
+public GridCell[] NullBasedArray;
 public const int LowerIndex = 0;
 public const int UpperIndex = 15;
 public levelGrid ()
@@ -722,6 +718,34 @@ if (a.NullBasedArray[i].Clone() != b.NullBasedArray[i].Clone()) return true;
 i++;
 }
 return false;
+}
+}
+public sealed partial class GridCell
+{
+public const int LowerIndex = 0;
+public const int UpperIndex = 26;
+public levelGridRecord[] NullBasedArray = new levelGridRecord[UpperIndex - LowerIndex + 1];
+public GridCell Clone()
+{
+var Result = new GridCell();
+Result.NullBasedArray = (levelGridRecord[])this.NullBasedArray.Clone();
+return Result;
+}
+public static bool operator ==(GridCell a,GridCell b)
+{
+int i = default;
+while (true)
+{
+if (!(i < a.NullBasedArray.Length))
+break;
+if (a.NullBasedArray[i] != b.NullBasedArray[i]) return false;
+i++;
+}
+return true;
+}
+public static bool operator !=(GridCell a,GridCell b)
+{
+return !(a == b);
 }
 }
 public partial class ActionQueue

@@ -275,7 +275,11 @@ namespace LAEngine
                 #endregion
 
                 // Проверка конца боя
-                if (enemyCount <= 0) EndBattle("Win");
+                if (enemyCount <= 0)
+                {
+                    EndBattle("Win");
+                    return;
+                }
 
                 // Создать очередь действий
                 List<BattleEntity> List = new List<BattleEntity>();

@@ -12,6 +12,8 @@ namespace LAEngine
     public delegate void ClickHandler();
     public delegate void AnimCallback();
     public delegate void AnimationCallback();
+    public delegate void @delegate();
+    public delegate void DialogAction();
 
     public class CallbackHolder
     {
