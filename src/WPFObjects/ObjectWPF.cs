@@ -41,8 +41,6 @@ namespace WPFObjects
 			WPFObjects.MainCanvas.Children.Add(gr);
 		}
 		
-		internal void Run(Action a) => GraphWPFBase.GraphWPFBase.Invoke(a);
-		
 		internal static void Align(FrameworkElement e, Alignment a)
 		{
 			e.HorizontalAlignment = a == Alignment.LeftTop ? HorizontalAlignment.Left : HorizontalAlignment.Center;
@@ -53,7 +51,7 @@ namespace WPFObjects
 		public virtual Color Color
 		{
 			get { return GraphWPFBase.GraphWPFBase.Invoke(() => gr.Background is SolidColorBrush b ? b.Color : Colors.Transparent); }
-			set { Run(() => gr.Background = WPFObjects.ColorBrush(value)); }
+			set { WPFObjects.Redraw(() => gr.Background = WPFObjects.ColorBrush(value)); }
 		}
 		
 		internal virtual Geometry GetInternalGeometry()
@@ -78,7 +76,7 @@ namespace WPFObjects
 			set { MoveTo(value.X - Width / 2, value.Y - Height / 2); }
 		}
 		
-		public void MoveTo(double x, double y) => Run(() =>
+		public void MoveTo(double x, double y) => WPFObjects.Redraw(() =>
 		{
 			// An animation holds its end value, so it is removed before the new place is set.
 			gr.BeginAnimation(Canvas.LeftProperty, null);
@@ -94,7 +92,7 @@ namespace WPFObjects
 				MoveTo(x, y);
 				return;
 			}
-			Run(() =>
+			WPFObjects.Redraw(() =>
 			{
 				Duration d = new Duration(TimeSpan.FromSeconds(seconds));
 				gr.BeginAnimation(Canvas.LeftProperty, new DoubleAnimation(x, d));
@@ -105,45 +103,45 @@ namespace WPFObjects
 		public bool Visible
 		{
 			get { return GraphWPFBase.GraphWPFBase.Invoke(() => gr.Visibility == Visibility.Visible); }
-			set { Run(() => gr.Visibility = value ? Visibility.Visible : Visibility.Hidden); }
+			set { WPFObjects.Redraw(() => gr.Visibility = value ? Visibility.Visible : Visibility.Hidden); }
 		}
 		
 		// Transition calls this on every frame, so an object already on top keeps its ZIndex.
-		public void ToFront() => Run(() =>
+		public void ToFront() => WPFObjects.Redraw(() =>
 		{
 			if (topZ == 0 || Panel.GetZIndex(gr) < topZ) Panel.SetZIndex(gr, ++topZ);
 		});
 		
-		public void Destroy() => Run(() => (gr.Parent as Panel)?.Children.Remove(gr));
+		public void Destroy() => WPFObjects.Redraw(() => (gr.Parent as Panel)?.Children.Remove(gr));
 		
 		public string Text
 		{
 			get { return GraphWPFBase.GraphWPFBase.Invoke(() => tb.Text); }
-			set { Run(() => tb.Text = value); }
+			set { WPFObjects.Redraw(() => tb.Text = value); }
 		}
 		
 		public double FontSize
 		{
-			set { Run(() => tb.FontSize = value); }
+			set { WPFObjects.Redraw(() => tb.FontSize = value); }
 		}
 		
 		public string FontName
 		{
-			set { Run(() => tb.FontFamily = new FontFamily(value)); }
+			set { WPFObjects.Redraw(() => tb.FontFamily = new FontFamily(value)); }
 		}
 		
 		public Color FontColor
 		{
-			set { Run(() => tb.Foreground = WPFObjects.ColorBrush(value)); }
+			set { WPFObjects.Redraw(() => tb.Foreground = WPFObjects.ColorBrush(value)); }
 		}
 		
 		public Alignment TextAlignment
 		{
-			set { Run(() => Align(tb, value)); }
+			set { WPFObjects.Redraw(() => Align(tb, value)); }
 		}
 		
 		// The child leaves the canvas and shows inside this object, under its text.
-		public void AddChild(ObjectWPF child, Alignment a) => Run(() =>
+		public void AddChild(ObjectWPF child, Alignment a) => WPFObjects.Redraw(() =>
 		{
 			WPFObjects.MainCanvas.Children.Remove(child.gr);
 			Align(child.gr, a);
