@@ -60,7 +60,7 @@ namespace LAEngine
         public static void ChangePicture(ref PictureWPF pic, string path)
         {
             PictureWPF old = pic;
-            pic = new PictureWPF(old.LeftTop.X, old.LeftTop.Y, path);
+            pic = new PictureWPF(old.LeftTop, path);
             old.Destroy();
         }
 
