@@ -369,6 +369,7 @@ namespace LAEngine
         
         public void Destroy()
         {
+            updater.Stop(); //Останавливаем смену фреймов, чтобы уничтоженный спрайт не вызывал AnimProcedure
             foreach (var i in anims.Values)
             {
                 foreach (var j in i.frames)
