@@ -310,8 +310,7 @@ if (string.IsNullOrEmpty(name)) name = "";
 public Enemy(int x,int y)
 {
 EnsureName();
-// Every constructed Enemy subscribes to global mouse-down; only Death removes the handler, and
-// Destroy does not.
+// Every constructed Enemy subscribes to global mouse-down; Death and Destroy remove the handler.
 WPFObjects.WPFObjects.OnMouseDown += klik;
 }
 internal void klik(double x,double y,int mb)
@@ -398,6 +397,7 @@ if (hp <= 0) d.Death(); else Sprite.PlayAnim("Hit");
 }
 public override void Destroy()
 {
+WPFObjects.WPFObjects.OnMouseDown -= klik;
 if (Sprite != null) Sprite.Destroy();
 Sprite = null;
 if (ShadowPic != null) ShadowPic.Destroy();

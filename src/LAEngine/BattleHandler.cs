@@ -131,7 +131,7 @@ namespace LAEngine
             CombatTimer.Stop();
             // Stopping both timers halts the tick loop and any half-processed queue, and StopTimer
             // is reset so the next battle's ticks are not skipped.
-            ProcessTimer.Stop();
+            if (ProcessTimer != null) ProcessTimer.Stop();
 
             StopTimer = false;
             isPlayerTurn = false;
@@ -165,9 +165,9 @@ namespace LAEngine
             BattleY = p.Item2;
 
             // The combat loop starts only after the 1000 ms intro transition, so no actions are
-            // queued while it is on screen.
+            // queued while it is on screen; a battle already ended by ПОБЕГ is not started.
             Transition.Show("НАЧАЛО БОЯ", 1000, delegate {
-                CombatTimer.Start(); });
+                if (b_run.isActive) CombatTimer.Start(); });
 
             // The panels are built inside Redraw, but the code after this call uses b_attack,
             // b_run and EnemyPanel, so it depends on them existing once Redraw returns.

@@ -392,8 +392,10 @@ namespace LAEngine
         //Видимость спрайта
         public bool Visible {
             set { 
-                // Only the flag is stored; the shown frame changes at the next ChangeSprite.
+                // The flag is stored and applied to the shown frame at once, so a finished
+                // animation's last frame hides too.
                 isVisible = value;
+                WPFObjects.WPFObjects.Redraw(() => { if (sprite != null) sprite.Visible = isVisible; });
             }
             get { return isVisible; }
         }

@@ -102,9 +102,8 @@ namespace LAEngine
             ePointAnim.Destroy();
             ePointAnim = null;
             LAEngine.OnPlayerMove -= OnPlayerMoved;
-            // OnExitBattle is not unsubscribed here, so a destroyed cell still receives
-            // ClearInBattle, which only resets a flag.
             LAEngine.OnEnterBattle -= HideMarkerOnEnterBattle;
+            LAEngine.OnExitBattle -= ClearInBattle;
         }
 
         protected internal void OnPlayerMoved(int a, int b)

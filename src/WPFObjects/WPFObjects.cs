@@ -169,7 +169,7 @@ namespace WPFObjects
 	public class PictureWPF : ObjectWPF
 	{
 		//Чтение файла(нет проверки на существование файла)
-		internal BitmapImage CreateBitmapImage(string fname) => new BitmapImage(new Uri(fname, UriKind.Relative));
+		internal BitmapImage CreateBitmapImage(string fname) => new BitmapImage(new Uri(fname, UriKind.RelativeOrAbsolute));
 		
 		internal void Rest(double x, double y, double w, double h, BitmapImage b)
 		{
