@@ -33,8 +33,7 @@ Init();
 }
 public void CreatePictures()
 {
-int loopto31 = Level.count;
-for (var a = 0;a <= loopto31-1; a++) 
+for (var a = 0;a <= Level.count-1; a++) 
 {
 Pictures[a] = new PictureWPF(0,0,$"img/{Level.sname}{(a+1)}.png");
 Pictures[a].Visible = false;
@@ -69,9 +68,8 @@ Show("Загрузка уровня...", delay,p);
 }
 public static void Show(string message,int delay,@delegate p = null)
 {
-var tpl_datasources_1 = Tuple.Create(true,message);
-Panel.Visible = tpl_datasources_1.Item1;
-Panel.Text = tpl_datasources_1.Item2;
+Panel.Visible = true;
+Panel.Text = message;
 proc = p;
 // After delay, Hide runs the stored callback and then hides the panel. A second Show before then
 // replaces proc, so only the last callback runs.
@@ -86,25 +84,9 @@ public static void ToFront()
 {
 if (Panel != null) Panel.ToFront();
 }
-public static RectangleWPF Panel2
-{
-  get => Panel;
-  set => Panel = value;
-}
 public static void OnFrame(double a)
 {
-var b = a;
 ToFront();
-}
-public static RectangleWPF PanelRect
-{
-  get => Panel;
-  set => Panel = value;
-}
-public static @delegate HideCallback
-{
-  get => proc;
-  set => proc = value;
 }
 public static void HideTransition()
 {
@@ -137,16 +119,16 @@ messageTimer = new Timers.Timer(16,TypeNextChar);
 public static void StartDialog(string[] msgs)
 {
 dialogRect.ToFront();
-{ Tuple<int,int,string[],bool> RhsTuple_1 = Tuple.Create<int,int,string[],bool>(-1,1,msgs,true); messageNum = RhsTuple_1.Item1; messageCount = RhsTuple_1.Item2; messages = RhsTuple_1.Item3; isDialogue = RhsTuple_1.Item4; };
+messageNum = -1; messageCount = 1; messages = msgs; isDialogue = true;
 dialogRect.Visible = true;
 NextMessage();
 }
 public static bool NextMessage()
 {
-var rr_next_message = default(bool);
+bool handled = false;
 if (isDialogue)
 {
-rr_next_message = true;
+handled = true;
 // While the timer is running, a call skips the typing effect and shows the whole current message
 // at once instead of advancing.
 if (messageTimer.Enabled)
@@ -169,7 +151,7 @@ messageTimer.Start();
 }
 }
 }
-return rr_next_message;
+return handled;
 }
 public static bool isInDialogue
 {
@@ -194,11 +176,6 @@ if (messageCount == messages[messageNum].Length) messageTimer.Stop();
 // Incremented after the stop check, so once typing ends messageCount is one past the message
 // length.
 messageCount++;
-}
-public static Timers.Timer DialogTimer
-{
-  get => messageTimer;
-  set => messageTimer = value;
 }
 internal static void EndDialogue()
 {
@@ -247,7 +224,7 @@ return hp;
 }
 public bool AddAction()
 {
-var rr_add_action = default(bool);
+bool granted = false;
 // A dead entity never gains action points or turns.
 if (!isDeath)
 {
@@ -257,10 +234,10 @@ actionPoint += agility;
 if (actionPoint >= 10)
 {
 actionPoint -= 10;
-rr_add_action = true;
+granted = true;
 }
 }
-return rr_add_action;
+return granted;
 }
 static BattleEntity()
 {
@@ -280,11 +257,11 @@ yOffset = _yOffset;
 }
 public void DrawShadows()
 {
-var a = Owner.Sprite.Pos;
+var pos = Owner.Sprite.Pos;
 // Both pictures are placed 65 left of the sprite's position, vertically at half the sprite height.
 // The shadow is raised by yOffset, and the circle by a fixed 45.
-Owner.ShadowPic = new WPFObjects.PictureWPF(a.X - 65,a.Y + Owner.Sprite.Height / 2.0 - yOffset,@"img\enemy\shadow.png");
-Owner.CirclePic = new WPFObjects.PictureWPF(a.X - 65,a.Y + Owner.Sprite.Height / 2.0 - 45,@"img\enemy\circle.png");
+Owner.ShadowPic = new WPFObjects.PictureWPF(pos.X - 65,pos.Y + Owner.Sprite.Height / 2.0 - yOffset,@"img\enemy\shadow.png");
+Owner.CirclePic = new WPFObjects.PictureWPF(pos.X - 65,pos.Y + Owner.Sprite.Height / 2.0 - 45,@"img\enemy\circle.png");
 Owner.CirclePic.Visible = false;
 }
 protected internal ShadowPainter()
@@ -315,19 +292,17 @@ WPFObjects.WPFObjects.OnMouseDown += klik;
 }
 internal void klik(double x,double y,int mb)
 {
-bool e = true;
-Enemy d = this;
-if (Sprite != null && mb == 1 && e && Sprite.PtInside(x,y) && ! LockThis)
+if (Sprite != null && mb == 1 && Sprite.PtInside(x,y) && ! LockThis)
 {
-d.Select();
+Select();
 }
 }
 public void CreateCircleShadowPics(int yOffset)
 {
-ShadowPainter cc = new ShadowPainter(yOffset);
+ShadowPainter painter = new ShadowPainter(yOffset);
 // Drawing is deferred through Redraw, so ShadowPic and CirclePic stay null until it runs; Select
 // dereferences CirclePic directly.
-cc.Owner = this;WPFObjects.WPFObjects.Redraw(cc.DrawShadows);
+painter.Owner = this;WPFObjects.WPFObjects.Redraw(painter.DrawShadows);
 }
 public string GetName
 {
@@ -340,8 +315,7 @@ public PictureWPF GetCirclePic
 {
   get
 {
-Enemy d = this;
-return d.GetCircle();
+return GetCircle();
 }
 }
 public bool GetDeath
@@ -389,11 +363,10 @@ Sprite.PlayAnim("Attack");
 }
 public override void Damage(int Dmg)
 {
-Enemy d = this;
 hp -= Dmg;
 // Damage at or below zero HP triggers Death. Death does not unsubscribe the hit animation, so a
 // dead enemy hit again plays Hit.
-if (hp <= 0) d.Death(); else Sprite.PlayAnim("Hit");
+if (hp <= 0) Death(); else Sprite.PlayAnim("Hit");
 }
 public override void Destroy()
 {
@@ -407,10 +380,7 @@ CirclePic = null;
 }
 internal PictureWPF GetCircle()
 {
-var rr_get_circle = default(PictureWPF);
-if (CirclePic != null)
-rr_get_circle = CirclePic;
-return rr_get_circle;
+return CirclePic;
 }
 protected internal Enemy()
 {
@@ -427,7 +397,6 @@ public void InitStats()
 }
 internal SkeletonEnemy(int x,int y) : base (x,y)
 {
-SkeletonEnemy e = this;
 InitStats();
 name = "СКЕЛЕТОН";
 hp = 9;
@@ -439,7 +408,7 @@ Sprite.AddAnim("Hit",LAEngine.LoadSprites(@"enemy\Skeleton\hit", 4),160,false,On
 Sprite.AddAnim("Attack",LAEngine.LoadSprites(@"enemy\Skeleton\attack", 10),160,false,OnAttackFinished);
 Sprite.AddAnim("Death",LAEngine.LoadSprites(@"enemy\Skeleton\death", 5),160,false,null);
 Sprite.PlayAnim("Idle");
-e.CreateCircleShadowPics(40);
+CreateCircleShadowPics(40);
 }
 protected internal SkeletonEnemy()
 {
@@ -464,7 +433,6 @@ public void InitStats()
 }
 internal TreeEnemy(int x,int y) : base (x,y)
 {
-TreeEnemy e = this;
 InitStats();
 name = "ДРЕВО";
 hp = 15;
@@ -476,7 +444,7 @@ Sprite.AddAnim("Hit",LAEngine.LoadSprites(@"enemy\Sprout\hit", 5),160,false,OnHi
 Sprite.AddAnim("Attack",LAEngine.LoadSprites(@"enemy\Sprout\attack", 6),160,false,OnAttackFinished);
 Sprite.AddAnim("Death",LAEngine.LoadSprites(@"enemy\Sprout\death", 8),160,false,null);
 Sprite.PlayAnim("Idle");
-e.CreateCircleShadowPics(45);
+CreateCircleShadowPics(45);
 }
 protected internal TreeEnemy()
 {
@@ -501,7 +469,6 @@ public void InitStats()
 }
 internal GolemEnemy(int x,int y) : base (x,y)
 {
-GolemEnemy e = this;
 InitStats();
 name = "ГОЛЕМ <БОСС>";
 hp = 30;
@@ -513,7 +480,7 @@ Sprite.AddAnim("Hit",LAEngine.LoadSprites(@"enemy\Golem\hit", 4),120,false,OnHit
 Sprite.AddAnim("Attack",LAEngine.LoadSprites(@"enemy\Golem\attack", 8),120,false,OnAttackFinished);
 Sprite.AddAnim("Death",LAEngine.LoadSprites(@"enemy\Golem\death", 10),120,false,null);
 Sprite.PlayAnim("Idle");
-e.CreateCircleShadowPics(45);
+CreateCircleShadowPics(45);
 }
 protected internal GolemEnemy()
 {
@@ -542,10 +509,10 @@ public BattlePlayer()
 {
 Init2();
 // Stats come from the save file; attack, agility and delay are fixed.
-var tmp_ = new LALoader(@"data/userdata.json");
-max_hp = tmp_.GetValue<int>("max_hp");
-hp = tmp_.GetValue<int>("hp");
-armor = tmp_.GetValue<int>("armor");
+var save = new LALoader(@"data/userdata.json");
+max_hp = save.GetValue<int>("max_hp");
+hp = save.GetValue<int>("hp");
+armor = save.GetValue<int>("armor");
 attackDmg = 8;
 agility = 5;
 delay = 250;
@@ -569,13 +536,6 @@ if (Dmg <= 0) Dmg = 1;
 hp -= Dmg;
 // Player HP is clamped at 0, which BattleTurnProcessor checks with == 0 to detect a loss.
 if (hp <= 0) hp = 0;
-}
-public int GetHP
-{
-  get
-{
-return hp;
-}
 }
 public int GetMaxHP
 {
