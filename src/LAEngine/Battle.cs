@@ -24,13 +24,6 @@ public partial class LevelBackground
 {
 public LevelInfo Level;
 public PictureWPF[] Pictures;
-public void Init()
-{
-}
-public LevelBackground()
-{
-Init();
-}
 public void CreatePictures()
 {
 for (var a = 0;a <= Level.count-1; a++) 
@@ -47,9 +40,6 @@ public partial class Transition
 {
 internal static RectangleWPF Panel;
 internal static @delegate proc;
-public void Init()
-{
-}
 static Transition()
 {
 Panel = new RectangleWPF(0,0,1296,768,Colors.Black);
@@ -57,10 +47,6 @@ Panel = LAEngine.ApplyFontSettings(Panel) as RectangleWPF;
 Panel.Visible = false;
 // The panel is pushed to the front on every frame so that it covers everything drawn later.
 WPFObjects.WPFObjects.OnDrawFrame += OnFrame;
-}
-public Transition()
-{
-Init();
 }
 public static void Show(int delay,@delegate p = null)
 {
@@ -101,13 +87,6 @@ internal static int messageCount;
 internal static Timers.Timer messageTimer;
 internal static WPFObjects.PictureWPF dialogRect;
 internal static bool isDialogue;
-public void Init()
-{
-}
-public DialogHandler()
-{
-Init();
-}
 static DialogHandler()
 {
 // The dialog picture is built through Redraw, so dialogRect may still be null if StartDialog runs
@@ -192,9 +171,6 @@ internal int agility;
 internal int actionPoint;
 internal int delay;
 internal bool isDeath;
-public void Init()
-{
-}
 public virtual void Destroy()
 {
 }
@@ -203,10 +179,6 @@ public virtual void Damage(int Dmg)
 }
 public virtual void Attack(BattleEntity E)
 {
-}
-public BattleEntity()
-{
-Init();
 }
 public int GetDelay
 {
@@ -247,12 +219,8 @@ public partial class ShadowPainter
 {
 public Enemy Owner;
 public int yOffset;
-public void Init()
-{
-}
 public ShadowPainter(int _yOffset)
 {
-Init();
 yOffset = _yOffset;
 }
 public void DrawShadows()
@@ -263,10 +231,6 @@ var pos = Owner.Sprite.Pos;
 Owner.ShadowPic = new WPFObjects.PictureWPF(pos.X - 65,pos.Y + Owner.Sprite.Height / 2.0 - yOffset,@"img\enemy\shadow.png");
 Owner.CirclePic = new WPFObjects.PictureWPF(pos.X - 65,pos.Y + Owner.Sprite.Height / 2.0 - 45,@"img\enemy\circle.png");
 Owner.CirclePic.Visible = false;
-}
-protected internal ShadowPainter()
-{
-Init();
 }
 static ShadowPainter()
 {
@@ -392,12 +356,8 @@ static Enemy()
 }
 public partial class SkeletonEnemy : Enemy
 {
-public void InitStats()
-{
-}
 internal SkeletonEnemy(int x,int y) : base (x,y)
 {
-InitStats();
 name = "СКЕЛЕТОН";
 hp = 9;
 attackDmg = 5;
@@ -409,10 +369,6 @@ Sprite.AddAnim("Attack",LAEngine.LoadSprites(@"enemy\Skeleton\attack", 10),160,f
 Sprite.AddAnim("Death",LAEngine.LoadSprites(@"enemy\Skeleton\death", 5),160,false,null);
 Sprite.PlayAnim("Idle");
 CreateCircleShadowPics(40);
-}
-protected internal SkeletonEnemy()
-{
-InitStats();
 }
 protected internal void OnHitFinished()
 {
@@ -428,12 +384,8 @@ static SkeletonEnemy()
 }
 public partial class TreeEnemy : Enemy
 {
-public void InitStats()
-{
-}
 internal TreeEnemy(int x,int y) : base (x,y)
 {
-InitStats();
 name = "ДРЕВО";
 hp = 15;
 attackDmg = 4;
@@ -445,10 +397,6 @@ Sprite.AddAnim("Attack",LAEngine.LoadSprites(@"enemy\Sprout\attack", 6),160,fals
 Sprite.AddAnim("Death",LAEngine.LoadSprites(@"enemy\Sprout\death", 8),160,false,null);
 Sprite.PlayAnim("Idle");
 CreateCircleShadowPics(45);
-}
-protected internal TreeEnemy()
-{
-InitStats();
 }
 protected internal void OnHitFinished()
 {
@@ -464,12 +412,8 @@ static TreeEnemy()
 }
 public partial class GolemEnemy : Enemy
 {
-public void InitStats()
-{
-}
 internal GolemEnemy(int x,int y) : base (x,y)
 {
-InitStats();
 name = "ГОЛЕМ <БОСС>";
 hp = 30;
 attackDmg = 10;
@@ -481,10 +425,6 @@ Sprite.AddAnim("Attack",LAEngine.LoadSprites(@"enemy\Golem\attack", 8),120,false
 Sprite.AddAnim("Death",LAEngine.LoadSprites(@"enemy\Golem\death", 10),120,false,null);
 Sprite.PlayAnim("Idle");
 CreateCircleShadowPics(45);
-}
-protected internal GolemEnemy()
-{
-InitStats();
 }
 protected internal void OnHitFinished()
 {
@@ -502,12 +442,8 @@ public partial class BattlePlayer : BattleEntity
 {
 internal int max_hp;
 internal int armor;
-public void Init2()
-{
-}
 public BattlePlayer()
 {
-Init2();
 // Stats come from the save file; attack, agility and delay are fixed.
 var save = new LALoader(@"data/userdata.json");
 max_hp = save.GetValue<int>("max_hp");
@@ -568,18 +504,11 @@ static BattlePlayer()
 }
 public partial class UseObject
 {
-public void Init()
-{
-}
 public virtual void Use()
 {
 }
 public virtual void Destroy()
 {
-}
-public UseObject()
-{
-Init();
 }
 static UseObject()
 {
@@ -589,12 +518,6 @@ public partial struct levelGridRecord
 {
 public bool CantGet;
 public UseObject GridObject;
-public void Init()
-{
-}
-public void Reset()
-{
-}
 public static bool operator ==(levelGridRecord a,levelGridRecord b)
 {
 // GridObject is compared by reference, because UseObject does not overload ==.
@@ -711,17 +634,9 @@ return !(a == b);
 public partial class ActionQueue
 {
 public System.Collections.Generic.List<BattleEntity> ActionList;
-public void Init()
-{
-}
 public ActionQueue(System.Collections.Generic.List<BattleEntity> _ActionList)
 {
-Init();
 ActionList = _ActionList;
-}
-protected internal ActionQueue()
-{
-Init();
 }
 static ActionQueue()
 {
@@ -731,9 +646,6 @@ public partial class BattleTurnProcessor
 {
 public ActionQueue Queue;
 public int Index;
-public void Init()
-{
-}
 public void ProcessTurn()
 {
 // The processor does nothing while the player is acting; player input must clear isPlayerTurn
@@ -768,10 +680,6 @@ BattleHandler.EndBattle("Lose");
 Index++;
 }
 }
-}
-public BattleTurnProcessor()
-{
-Init();
 }
 static BattleTurnProcessor()
 {
