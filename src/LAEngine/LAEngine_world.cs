@@ -130,10 +130,9 @@ namespace LAEngine
             point = new RectangleWPF(x * 48, y * 48 , 4, 4, System.Windows.Media.Colors.Black);
             point.Visible = false;
             useRect = LAEngine.ApplyFontSettings(new PictureWPF(x * 48 + 12, y * 48, @"img\ui\rect_small.png")) as PictureWPF;
-            var t = Tuple.Create(18, 'E', false);
-            useRect.FontSize = t.Item1;
-            useRect.Text = t.Item2 + "";
-            useRect.Visible = t.Item3;
+            useRect.FontSize = 18;
+            useRect.Text = "E";
+            useRect.Visible = false;
 
             sprite = new LSprite(x, y, "idledown", LAEngine.LoadSprite("player/down2"), 160, false);
             sprite.AddAnim("rotateleft", LAEngine.LoadSprite("player/left4"), 100, false, null);
@@ -177,10 +176,8 @@ namespace LAEngine
         /// <param name="y">y: игрока</param>
         public void SetPos(int x, int y)
         {
-            var p = Tuple.Create(x, y);
-            
-            position.X = p.Item1;
-            position.Y = p.Item2;
+            position.X = x;
+            position.Y = y;
             // Zero duration makes this an instant jump rather than a walk.
             point.AnimMoveTo(x * 48, y * 48, 0);
             sprite.PlayAnim("idledown");
@@ -203,9 +200,9 @@ namespace LAEngine
 
             // The grid bounds are columns 0..26 and rows 0..15. A blocked or off-grid step only
             // turns the sprite.
-            if (this.GetX + x < 0 || this.GetX + x > 26 ||
-                this.GetY + y < 0 || this.GetY + y > 15 ||
-                LAEngine.Grid[this.GetY + y].NullBasedArray[this.GetX + x - 0].CantGet)
+            if (this.GetX + x < 0 || this.GetX + x > GridCell.UpperIndex ||
+                this.GetY + y < 0 || this.GetY + y > levelGrid.UpperIndex ||
+                LAEngine.Grid[this.GetY + y].NullBasedArray[this.GetX + x].CantGet)
             {
                 sprite.PlayAnim("rotate" + dir);
             }
@@ -229,13 +226,12 @@ namespace LAEngine
         {
             // Rules for the current cell: a level exit shows the use hint, and a pickup is used at
             // once on contact. Otherwise a sign in the facing cell shows the hint.
-            var c = Tuple.Create(this);
-            c.Item1.useRect.Visible = false;
-            UseObject u = LAEngine.Grid[c.Item1.GetY].NullBasedArray[c.Item1.GetX - 0].GridObject;
+            useRect.Visible = false;
+            UseObject u = LAEngine.Grid[GetY].NullBasedArray[GetX].GridObject;
 
             if (u != null)
             {
-                if (u is NextLevelCell) { c.Item1.useRect.Visible = true; return; }
+                if (u is NextLevelCell) { useRect.Visible = true; return; }
                 if (u is PickableCell) { u.Use(); return; }
             }
 
@@ -246,24 +242,22 @@ namespace LAEngine
             else if (dir == "up") l = -1;
             else if (dir == "down") l = 1;
 
-            if (c.Item1.GetX + g < 0 || c.Item1.GetX + g > 26 ||
-                c.Item1.GetY + l < 0 || c.Item1.GetY + l > 15) return;
+            if (GetX + g < 0 || GetX + g > GridCell.UpperIndex ||
+                GetY + l < 0 || GetY + l > levelGrid.UpperIndex) return;
             
-            u = LAEngine.Grid[c.Item1.GetY + l].NullBasedArray[c.Item1.GetX + g - 0].GridObject;
+            u = LAEngine.Grid[GetY + l].NullBasedArray[GetX + g].GridObject;
 
             if (u != null && u is MessageCell)
-                c.Item1.useRect.Visible = true;
+                useRect.Visible = true;
         }
 
         public void UseGrid()
         {
-            var t = Tuple.Create(this);
-
             // Acts only when CheckGridUse showed the hint, so the E key works only on a level exit
             // or while facing a sign.
-            if (!t.Item1.useRect.Visible) return;
+            if (!useRect.Visible) return;
 
-            UseObject u = LAEngine.Grid[t.Item1.GetY].NullBasedArray[t.Item1.GetX - 0].GridObject;
+            UseObject u = LAEngine.Grid[GetY].NullBasedArray[GetX].GridObject;
 
             if (u != null && u is NextLevelCell)
             {
@@ -278,10 +272,10 @@ namespace LAEngine
             else if (dir == "up") b = -1;
             else if (dir == "down") b = 1;
 
-            if (t.Item1.GetX + a < 0 || t.Item1.GetX + a > 26 ||
-                t.Item1.GetY + b < 0 || t.Item1.GetY + b > 15) return;
+            if (GetX + a < 0 || GetX + a > GridCell.UpperIndex ||
+                GetY + b < 0 || GetY + b > levelGrid.UpperIndex) return;
 
-            u = LAEngine.Grid[t.Item1.GetY + b].NullBasedArray[t.Item1.GetX + a - 0].GridObject;
+            u = LAEngine.Grid[GetY + b].NullBasedArray[GetX + a].GridObject;
             if (u != null) u.Use();
 
         }
@@ -317,8 +311,7 @@ namespace LAEngine
         {
             get
             {
-                var p = Tuple.Create(this);
-                return (int)Math.Floor(p.Item1.position.X);
+                return (int)Math.Floor(position.X);
             }
         }
 
@@ -329,8 +322,7 @@ namespace LAEngine
         {
             get
             {
-                var p = Tuple.Create(this);
-                return (int)Math.Floor(p.Item1.position.Y);
+                return (int)Math.Floor(position.Y);
             }
         }
 
@@ -342,8 +334,7 @@ namespace LAEngine
             get { return this.Blocked; }
             set
             {
-                var t = Tuple.Create(this);
-                t.Item1.SetBlocking(value);
+                SetBlocking(value);
             }
         }
 
