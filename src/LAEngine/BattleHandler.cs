@@ -140,8 +140,8 @@ namespace LAEngine
             // other result its object is destroyed and cleared from the grid.
             if (Res != "Run")
             {
-                LAEngine.Grid[BattleY].NullBasedArray[BattleX - 0].GridObject.Destroy();
-                LAEngine.Grid[BattleY].NullBasedArray[BattleX - 0].GridObject = null;
+                LAEngine.Grid[BattleY].NullBasedArray[BattleX].GridObject.Destroy();
+                LAEngine.Grid[BattleY].NullBasedArray[BattleX].GridObject = null;
             }
 
             // The result is handled after a 1250 ms pause so the last actions stay on screen.
@@ -160,9 +160,8 @@ namespace LAEngine
         {
             // Remembers the cell for EndBattle, which indexes the grid by row BattleY and then
             // column BattleX.
-            var p = Tuple.Create(xc, yc);
-            BattleX = p.Item1;
-            BattleY = p.Item2;
+            BattleX = xc;
+            BattleY = yc;
 
             // The combat loop starts only after the 1000 ms intro transition, so no actions are
             // queued while it is on screen; a battle already ended by ПОБЕГ is not started.

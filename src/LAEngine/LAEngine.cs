@@ -92,10 +92,9 @@ namespace LAEngine
 
         internal void Clicked(double x, double y, int mousebutton)
         {
-            bool bbb = true;
             // A press of a button other than 1 is ignored only while isClicked is already set.
             if (pic == null || !isActive) return; //Проверяет, видим ли вообще объект и активирован ли он
-            if (mousebutton != 1 && bbb && isClicked) 
+            if (mousebutton != 1 && isClicked) 
                 return; //Если сработала функция изменения не для того состояния кнопки или кнопка расположена выше(относительно экрана) - ничего не делать
             if (LAEngine.PtInside(x,y,pic)) //Если координаты нажатия внутри спрайта кнопки
             {
@@ -109,7 +108,6 @@ namespace LAEngine
 
         internal void Process(double x, double y, int mousebutton) // Действие, проиходящее, когда отпускается кнопка
         {
-            bool bb = true;
             if (pic == null || !isActive) return; //Проверяет, видим ли вообще объект и активирован ли он
             // Any release while active restores the idle picture, even outside the button.
             LAEngine.ChangePicture(ref pic, idlePic); //Меняет спрайт на идущий по умолчанию
@@ -117,7 +115,7 @@ namespace LAEngine
             if (mousebutton != 0) return; //Если отпустили не левую кнопку - нужды нет проверять еще и координаты, ибо код выполняется
             // OnClick fires only for a button-0 release inside the picture after a registered
             // press.
-            if (OnClick != null && bb && LAEngine.PtInside(x, y, pic) && isClicked) //если есть обработчик кнопки, Когда кликают и предыдущее состояние кнопки - нажатое, то вызвать обработчик
+            if (OnClick != null && LAEngine.PtInside(x, y, pic) && isClicked) //если есть обработчик кнопки, Когда кликают и предыдущее состояние кнопки - нажатое, то вызвать обработчик
                 OnClick();
             // isClicked is cleared only by a button-0 release.
             isClicked = false;
@@ -269,7 +267,7 @@ namespace LAEngine
                 if (sprite != null) //Если спрайт есть - то проверяем, видим ли он
                     sprite.Visible = false; //Если спрайт есть - то сделать его невиидимым - иначе все заднии фоны объекта будут остаться
                 sprite = curAnim.frames[frameNum]; //Изменить информацию о спрайте
-                sprite.Visible = true && isVisible; //Делаем спрайт видимым, если это разрешено
+                sprite.Visible = isVisible; //Делаем спрайт видимым, если это разрешено
                 Point pos = position; //Получаем ту же позицию объекта
                 pos.X += 24; //Сдвигаем спрайт по Х - если этого не сделать, то будет неккоректная отрисовка
                 sprite.Center = pos; //Применяем позицию к спрайту
