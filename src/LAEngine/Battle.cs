@@ -39,7 +39,7 @@ static LevelBackground()
 public partial class Transition
 {
 internal static RectangleWPF Panel;
-internal static @delegate proc;
+internal static Action proc;
 static Transition()
 {
 Panel = new RectangleWPF(0,0,1296,768,Colors.Black);
@@ -48,11 +48,11 @@ Panel.Visible = false;
 // The panel is pushed to the front on every frame so that it covers everything drawn later.
 WPFObjects.WPFObjects.OnDrawFrame += OnFrame;
 }
-public static void Show(int delay,@delegate p = null)
+public static void Show(int delay,Action p = null)
 {
 Show("Загрузка уровня...", delay,p);
 }
-public static void Show(string message,int delay,@delegate p = null)
+public static void Show(string message,int delay,Action p = null)
 {
 Panel.Visible = true;
 Panel.Text = message;

@@ -8,18 +8,16 @@ using Newtonsoft.Json.Linq;
 
 namespace LAEngine
 {
-    public delegate void _p();
     public delegate void ClickHandler();
     public delegate void AnimCallback();
     public delegate void AnimationCallback();
-    public delegate void @delegate();
     public delegate void DialogAction();
 
     public class CallbackHolder
     {
-        public _p Callback;
+        public Action Callback;
 
-        public CallbackHolder(_p callback)
+        public CallbackHolder(Action callback)
         {
             this.Callback = callback;
         }

@@ -48,8 +48,8 @@ namespace LAEngine
         public static MainMenuButtons MenuButtons;
 
         public static Action<int, int> OnPlayerMove;
-        public static _p OnEnterBattle;
-        public static _p OnExitBattle;
+        public static Action OnEnterBattle;
+        public static Action OnExitBattle;
 
         public static bool PtInside(double x, double y, ObjectWPF ob)
         {
@@ -86,7 +86,7 @@ namespace LAEngine
             return frames;
         }
 
-        public static void DelayAction(int delay, _p callback)
+        public static void DelayAction(int delay, Action callback)
         {
             TimedCallback t = new TimedCallback();
             t.callbackHolder = new CallbackHolder(callback);
