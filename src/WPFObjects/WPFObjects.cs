@@ -171,7 +171,7 @@ namespace WPFObjects
 		//Чтение файла(нет проверки на существование файла)
 		internal BitmapImage CreateBitmapImage(string fname) => new BitmapImage(new Uri(fname, UriKind.RelativeOrAbsolute));
 		
-		internal void Rest(double x, double y, double w, double h, BitmapImage b)
+		internal void InitImage(double x, double y, double w, double h, BitmapImage b)
 		{
 			Image i = new Image();
 			i.Source = b;
@@ -187,7 +187,7 @@ namespace WPFObjects
 			var b = CreateBitmapImage(fname);
 			// Without a given size the object takes the picture's pixel size, so a 64x32 image
 			// gives a 64x32 object.
-			Rest(x,y,b.PixelWidth,b.PixelHeight,b);
+			InitImage(x,y,b.PixelWidth,b.PixelHeight,b);
 		}
 		
 		//Создание. x, y - позиция(левый верхний угол), fname - путь к файлу 
@@ -200,7 +200,7 @@ namespace WPFObjects
 		internal void InitOb3(double x, double y, double w, double h, string fname)
 		{
 			var b = CreateBitmapImage(fname);
-			Rest(x,y,w,h,b);
+			InitImage(x,y,w,h,b);
 		}
 		
 		public PictureWPF(double x, double y, double w, double h, string fname)
