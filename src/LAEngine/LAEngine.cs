@@ -63,7 +63,7 @@ namespace LAEngine
         public void SetValue<T>(string key, T val)
         {
             key = "$." + key;
-            JToken j = JToken.FromObject(val as object);
+            JToken j = JToken.FromObject(val);
             JToken token = jObj.SelectToken(key);
             if (token == null) PABCSystem.PABCSystem.Writeln("Такого ключа ",key," не существует!");
             else token.Replace(j);
